@@ -23,7 +23,7 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
         public string PushId;
     }
 
-    static string host = "https://leaderboard.example";
+    public static string host = "https://leaderboard.example";
     /// <summary>
     /// Every request body is signed with this key, and the server must verify with the same bytes.
     /// </summary>

@@ -1,0 +1,7 @@
+/// <summary>
+/// Whether the player's input reaches the lander.
+/// </summary>
+public class GameInput : SingletonMonoBehaviour<GameInput>
+{
+    public bool Enabled = true;
+}
