@@ -40,11 +40,12 @@ public class WorldGenerator : SingletonMonoBehaviour<WorldGenerator>
             if (platform == null)
             {
                 GameObject instance = Instantiate(prefab);
-                instance.transform.position = new Vector3(PlatformGenerator.PlatformX(i) - Game.Instance.Offset, 0f, 0f);
                 platform = instance.GetComponent<Platform>();
                 platform.Index = index;
                 instance.SetActive(true);
             }
+            // A platform kept from across the loop wrap moves to where the lander now finds it.
+            platform.transform.position = new Vector3(PlatformGenerator.PlatformX(i) - Game.Instance.Offset, 0f, 0f);
             wanted[index] = platform;
         }
         foreach (KeyValuePair<int, Platform> pair in PlatformGenerator.Instances)
