@@ -20,11 +20,15 @@ public class Lander : MonoBehaviour
         return new Vector3(PlatformGenerator.PlatformX(index) - Game.Instance.Offset, 1f, 0f);
     }
 
+    /// <summary>
+    /// Puts the lander back on its platform, standing there.
+    /// </summary>
     public void Reset()
     {
         transform.position = GetPositionInPlatform(SaveGame.Instance.LanderPlatform);
         Rigidbody.velocity = Vector3.zero;
         Fuel = MaxFuel;
         BounceCount = 0;
+        Game.Instance.OnLand(null);
     }
 }

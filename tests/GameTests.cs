@@ -51,7 +51,9 @@ public class GameTests
         Assert.Equal(P(2).transform.position.x, G.CurrentLander.transform.position.x);
         TestGame.Restart();
         Assert.Equal(2, S.MaxLanderPlatform);
+        G.CurrentLander.Fuel = 0f;
         TestGame.Land(100);
+        Assert.Equal(G.CurrentLander.MaxFuel, G.CurrentLander.Fuel);
         Assert.True(V.AchievementMessage.Visible);
         Assert.Equal("100 platforms!", V.AchievementMessage.PlatformsText.text);
         Assert.False(G.CurrentLander.InfiniteFuel);
@@ -214,6 +216,7 @@ public class GameTests
         Assert.True(coin.gameObject.activeSelf);
         Assert.Equal(10, S.Combo);
         Assert.Equal(P(1).transform.position.x, G.CurrentLander.transform.position.x);
+        Assert.True(G.OnPlatform);
 
         G.Replay(1f);
         Assert.False(V.ReviveMessage.Visible);
