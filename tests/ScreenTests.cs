@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Facebook.Unity;
 using GooglePlayGames;
 using UnityEngine;
@@ -15,15 +14,6 @@ public class ScreenTests
     {
         Engine.Tap(c.gameObject);
         TestGame.Seconds(1f);
-    }
-
-    static void Online(Func<bool> until)
-    {
-        for (int i = 0; i < 300 && !until(); i++)
-        {
-            Thread.Sleep(5);
-            Engine.Frame();
-        }
     }
 
     static MenuPlatform MenuOn(int via, int platform)
@@ -260,7 +250,7 @@ public class ScreenTests
             TestGame.Land(friend == "b" ? 50 : 150);
             FB.SetAccount(new FB.Account { Id = friend, Name = friend });
             Pomelo.Facebook.Instance.StartCoroutine(Pomelo.Facebook.Instance.LoginCoroutine());
-            Online(() => false);
+            TestGame.Until(() => false);
             Pomelo.Facebook.Instance.Logout();
         }
         TestGame.Land(100);
@@ -269,7 +259,7 @@ public class ScreenTests
         FB.SetAccount(new FB.Account { Id = "me", Name = "me", Friends = { new KeyValuePair<string, string>("a", "a"), new KeyValuePair<string, string>("b", "b") } });
         Tap(menu.MenuButton);
         Tap(menu.FacebookButton);
-        Online(() => PositionServer.Instance.FriendsList.Count == 2);
+        TestGame.Until(() => PositionServer.Instance.FriendsList.Count == 2);
         FriendsRankingView ranking = V.FriendsRanking;
         Assert.True(ranking.Visible && !menu.Visible);
         Assert.Equal("2 friends playing", ranking.FriendsPlayingCounter.text);

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using Facebook.Unity;
 using GooglePlayGames;
 using UnityEngine;
@@ -15,11 +14,7 @@ public class ServiceTests
 {
     static void Run(Func<bool> busy)
     {
-        for (int i = 0; i < 400 && busy(); i++)
-        {
-            Engine.Frame();
-            Thread.Sleep(5);
-        }
+        TestGame.Until(() => !busy());
         Assert.False(busy());
     }
 

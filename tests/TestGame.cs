@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Facebook.Unity;
 using UnityEngine;
 using Xunit;
@@ -51,6 +52,18 @@ public static class TestGame
         Game.Instance.OnLand(platform);
         Engine.Frame();
         return platform;
+    }
+
+    /// <summary>
+    /// Runs frames, giving the network a moment each, until the condition holds or 400 frames have run.
+    /// </summary>
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 400 && !done(); i++)
+        {
+            Engine.Frame();
+            Thread.Sleep(5);
+        }
     }
 
     public static void Seconds(float seconds)
