@@ -84,6 +84,7 @@ public static class GameScenes
         }
         gui.views.ArrivalHUD.Button.gameObject.SetActive(false);
         gui.views.FuelBar.FuelAnimation.clip = new AnimationClip("Fuel", 1f);
+        gui.views.FuelBar.GetComponent<Animation>().GetClip("NoFuelLoop").wrapMode = WrapMode.Loop;
         MenuPlatform menu = gui.views.MenuPlatform;
         menu.AllButtons = new[] { menu.CharacterButton, menu.TicketButton, menu.SelfieButton, menu.BackToPlatformButton, menu.AchievementsButton,
             menu.LeaderboardButton, menu.FacebookButton, menu.GooglePlayButton, menu.SoundButton, menu.TicketToGoButton, menu.OnRouteButton, menu.ExpandButton };

@@ -22,6 +22,8 @@ public static class Program
             Console.WriteLine("The game did not get ready.");
             return 1;
         }
+        // The lander, placed on its platform, touches down there, as it would in the engine.
+        Game.Instance.OnLand(WorldGenerator.Instance.PlatformGenerator.GetInstance(SaveGame.Instance.LanderPlatform));
         Engine.Frames(120);
         Print("Ready");
 

@@ -13,6 +13,7 @@ public class Arrival : SingletonMonoBehaviour<Arrival>
             string name = save.ArrivalCharacter;
             bool owned = save.CharacterOwned(name);
             save.SetCharacterOwned(name, true);
+            save.CharacterRepeatStreak = owned ? save.CharacterRepeatStreak + 1 : 0;
             save.ArrivalPlatform = -1;
             save.ArrivalCharacter = "";
             save.Save();

@@ -21,11 +21,12 @@ public class Lander : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the lander back on its platform, standing there.
+    /// Puts the lander back on its platform, standing there: on the built platform, wherever the loop wrap left it.
     /// </summary>
     public void Reset()
     {
-        transform.position = GetPositionInPlatform(SaveGame.Instance.LanderPlatform);
+        Platform platform = WorldGenerator.Instance.PlatformGenerator.GetInstance(SaveGame.Instance.LanderPlatform);
+        transform.position = platform != null ? platform.transform.position + new Vector3(0f, 1f, 0f) : GetPositionInPlatform(SaveGame.Instance.LanderPlatform);
         Rigidbody.velocity = Vector3.zero;
         Fuel = MaxFuel;
         BounceCount = 0;

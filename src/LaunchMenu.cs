@@ -59,6 +59,7 @@ public class LaunchMenu : GuiView
 
 		Analytics.LogLaunch(time == TimeSpan.Zero ? "insta" : "standard");
 		SaveGame.Instance.Coins -= cost;
+		Gui.Views.CreditCounter.Count(0);
 
 		// Both times use local clock time. The arrival timer on the platform menu subtracts
 		// DateTime.Now from it.

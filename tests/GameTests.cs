@@ -74,6 +74,12 @@ public class GameTests
         Assert.Equal(offset, G.Offset);
         G.OnLand(P(Last));
         Assert.Equal(0, S.Loop);
+        // a crash just past the wrap puts the lander back on the built platform, which cancels the pending loop
+        Fly(Last + 1, 0);
+        G.Replay(0f);
+        Engine.Frames(3);
+        G.OnLand(P(Last));
+        Assert.Equal(0, S.Loop);
         Fly(Last + 1, 1);
         Assert.Equal(1, S.Loop);
         Assert.Equal(1, S.LastAdRewardPlatform);
@@ -252,6 +258,7 @@ public class GameTests
         Assert.True(S.CharacterOwned("Nova"));
         Assert.True(V.CharacterGet.Visible);
         Assert.True(S.TicketAvailable);
+        Assert.Equal(0, S.CharacterRepeatStreak);
 
         S.MaxLanderPlatform = Last - 10;
         S.WaitingArrival = true;
@@ -260,6 +267,9 @@ public class GameTests
         Engine.Frame();
         Assert.Equal(GameVars.ArrivalPlatformsAhead - 10, S.ArrivalPlatform);
         Assert.True(V.OnRouteMessage.Hiding);
+        S.ArrivalCharacter = "Nova";
+        TestGame.Land(S.ArrivalPlatform);
+        Assert.Equal(1, S.CharacterRepeatStreak);
     }
 
     [Fact]

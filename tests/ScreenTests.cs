@@ -42,6 +42,8 @@ public class ScreenTests
         Assert.True(bar.IsPlayingSequence("NoFuelIntro") && V.TutorialFuelBar.Visible);
         TestGame.Seconds(0.3f);
         Assert.True(bar.IsPlayingSequence("NoFuelLoop"));
+        TestGame.Seconds(1f);
+        Assert.True(bar.IsPlayingSequence("NoFuelLoop"));
         TestGame.Land(1);
         TestGame.Seconds(0.15f);
         Assert.InRange(bar.FuelAnimation.clip.sampledTime, 0.25f, 0.75f);
@@ -99,6 +101,7 @@ public class ScreenTests
         Assert.Equal(new[] { "You have 150 coins", "100 coins", "15 minutes" }, new[] { launch.CurrentCoins.text, launch.StandardCost.text, launch.StandardTime.text });
         Tap(launch.StandardLaunch);
         Assert.True(!launch.Visible && V.OnRouteMessage.Visible);
+        Assert.Equal("50", V.CreditCounter.Text.text);
         Assert.Equal(SaveGame.Instance.LaunchArrivalTime, LocalNotifications.Instance.Scheduled.Single());
         TestGame.Restart();
         SaveGame save = SaveGame.Instance;

@@ -9,6 +9,7 @@ namespace UnityEngine
 		List<string> names = new List<string>();
 		List<AnimationClip> clips = new List<AnimationClip>();
 		string current;
+		AnimationClip currentClip;
 		float end;
 
 		public void AddClip(AnimationClip clip, string newName) { names.Add(newName); clips.Add(clip); }
@@ -18,17 +19,22 @@ namespace UnityEngine
 			var c = GetClip(animation);
 			if (c == null) return false;
 			current = animation;
+			currentClip = c;
 			end = Time.time + c.length;
 			return true;
 		}
 		public bool IsPlaying(string name) { return isPlaying && current == name; }
-		public bool isPlaying { get { return current != null && Time.time < end; } }
+		public bool isPlaying { get { return current != null && (currentClip.wrapMode == WrapMode.Loop || Time.time < end); } }
 		public void Stop() { current = null; }
 	}
+
+	// Loop plays until stopped; Default ends after the clip's length.
+	public enum WrapMode { Default, Loop }
 
 	public class AnimationClip : Object
 	{
 		public float length, sampledTime;
+		public WrapMode wrapMode;
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 		public void SampleAnimation(GameObject go, float time) { sampledTime = time; }
 	}
