@@ -9,7 +9,6 @@ namespace UnityEngine
 		List<string> names = new List<string>();
 		List<AnimationClip> clips = new List<AnimationClip>();
 		string current;
-		AnimationClip currentClip;
 		float end;
 
 		public void AddClip(AnimationClip clip, string newName) { names.Add(newName); clips.Add(clip); }
@@ -19,12 +18,11 @@ namespace UnityEngine
 			var c = GetClip(animation);
 			if (c == null) return false;
 			current = animation;
-			currentClip = c;
-			end = Time.time + c.length;
+			end = c.wrapMode == WrapMode.Loop ? float.PositiveInfinity : Time.time + c.length;
 			return true;
 		}
 		public bool IsPlaying(string name) { return isPlaying && current == name; }
-		public bool isPlaying { get { return current != null && (currentClip.wrapMode == WrapMode.Loop || Time.time < end); } }
+		public bool isPlaying { get { return current != null && Time.time < end; } }
 		public void Stop() { current = null; }
 	}
 
