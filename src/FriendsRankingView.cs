@@ -74,7 +74,7 @@ public class FriendsRankingView : GuiView
 			for(int i = 0; i < 50; i++)
 			{
 				string[] names = new string[] { "Player One", "Player Two", "Player Three", "Player Two", "Player Four", "Player Five Six Seven", "Player Eight", "Player Nine" };
-				friends.Add(new PlayerPosition() { Position = Random.Range(1, 10001), Id = Random.Range(1, 1000000).ToString(), Name = names[Random.Range(0, names.Length - 1)] }); 
+				friends.Add(new PlayerPosition() { Position = Random.Range(1, 10001), Id = Random.Range(1, 1000000).ToString(), Name = names[Random.Range(0, names.Length)] }); 
 			}
 		}
 

@@ -603,7 +603,7 @@ public class Game : SingletonMonoBehaviour<Game>
 
         Analytics.LogCharacterLoad(name);
 
-        SaveGame.Instance.CurrentCharacter = name;
+        SaveGame.Instance.CurrentCharacter = character.Name;
         string scenename = character.SceneName;
         if (!CurrentLanderScene.IsValid() || CurrentLanderScene.name != scenename)
         {

@@ -216,10 +216,13 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
         WWW www = BuildRequest("/friends", form);
         yield return www;
 
-        // A failed request clears the token, so the next Register call registers again.
+        // A failed request clears the token, so the next Register call registers again, and
+        // keeps the friends loaded before.
         if (www.error != null)
         {
             SaveGame.Instance.PositionServerToken = string.Empty;
+            UpdatingFriends = false;
+            yield break;
         }
 
         List<PlayerPosition> friends = new List<PlayerPosition>();

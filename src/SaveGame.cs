@@ -651,7 +651,7 @@ public class SaveGame {
 		// Local play time becomes playTime plus 100 s, e.g. 3600 s becomes 3700.
 		SetFloat("PlayTime", (float)playTime.TotalSeconds+100);
 		loaded = true;
-		SaveLocal ((string)inJson);
+		SaveLocal (inJson.ToString());
 	}
 
 	public void SaveLocal(string serialized)

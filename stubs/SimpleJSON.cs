@@ -40,7 +40,7 @@ namespace SimpleJSON
     public abstract class JSONNode
     {
         public virtual JSONNode this[string key] { get { return new JSONLazy(this, key); } set { } }
-        public virtual string Value { get { return ToString(); } set { } }
+        public virtual string Value { get { return ""; } set { } }
         protected virtual void SetNumber(string text) { }
 
         public int AsInt

@@ -100,9 +100,8 @@ namespace Pomelo
                     State = ApiState.Unrecoverable;
                     yield break;
                 }
-
-				State = ApiState.Initialized;
 			}
+			State = ApiState.Initialized;
 			
             // This also runs when the SDK was already initialized, so a session restored by the
             // SDK is picked up without a new login.
@@ -271,6 +270,8 @@ namespace Pomelo
 			
 			FB.LogOut();
 			State = ApiState.Initialized;
+			Me = null;
+			Friends = new List<User>();
 			
 			if (SingletonMonoBehaviour<PositionServer>.HasInstance ())
 			{
@@ -363,7 +364,10 @@ namespace Pomelo
 
             // On error nothing is cached and the renderer keeps its current texture.
             if (url.error != null)
+            {
+                url.Dispose();
                 yield break;
+            }
 
             if (!fromCache)
             {
@@ -372,6 +376,7 @@ namespace Pomelo
             }
 
             renderer.material.mainTexture = url.texture;
+            url.Dispose();
 
         }	
 	}
