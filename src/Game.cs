@@ -320,8 +320,8 @@ public class Game : SingletonMonoBehaviour<Game>
                     for (int i = 0; i < GameVars.CoinsPerSkipOver.Length; i++)
                     {
                         var skipOver = GameVars.CoinsPerSkipOver[i];
-                        var oldPos = SingletonMonoBehaviour<Game>.Instance.CurrentLander.GetPositionInPlatform(oldLaunchedPlatform);
-                        var newPos = SingletonMonoBehaviour<Game>.Instance.CurrentLander.GetPositionInPlatform(platform.Index);
+                        var oldPos = CurrentLander.GetPositionInPlatform(oldLaunchedPlatform);
+                        var newPos = CurrentLander.GetPositionInPlatform(platform.Index);
                         var deltaX = newPos.x - oldPos.x;
                         if (skipOver.Range.Min < deltaX && deltaX < skipOver.Range.Max)
                         {
@@ -836,7 +836,7 @@ public class Game : SingletonMonoBehaviour<Game>
 
     public IEnumerator FadeTime(float targetTimeScale, float targetPitch, float length)
     {
-        AudioMixer mixer = SingletonMonoBehaviour<Game>.Instance.CurrentLander.ExplosionSound.outputAudioMixerGroup.audioMixer;
+        AudioMixer mixer = CurrentLander.ExplosionSound.outputAudioMixerGroup.audioMixer;
         float startTime = Time.realtimeSinceStartup;
         float startPitch;        
         mixer.GetFloat("masterPitch", out startPitch);

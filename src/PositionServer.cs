@@ -43,7 +43,7 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
     {
         // BuildRequest reads Me.Id, so every server call requires a logged-in user whose id has
         // loaded.
-        return SingletonMonoBehaviour<Pomelo.Facebook>.Instance.State == Pomelo.Facebook.ApiState.LoggedIn && SingletonMonoBehaviour<Pomelo.Facebook>.Instance.Me != null && !string.IsNullOrEmpty(SingletonMonoBehaviour<Pomelo.Facebook>.Instance.Me.Id);
+        return Pomelo.Facebook.Instance.State == Pomelo.Facebook.ApiState.LoggedIn && Pomelo.Facebook.Instance.Me != null && !string.IsNullOrEmpty(Pomelo.Facebook.Instance.Me.Id);
     }
 
     /// <summary>
@@ -116,8 +116,8 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
     WWW BuildRequest(string path, WWWForm form)
     {
         // Me must be non-null here, and the SDK must hold a current access token.
-        form.AddField("user", SingletonMonoBehaviour<Pomelo.Facebook>.Instance.Me.Id);
-        form.AddField("access_token", Facebook.Unity.AccessToken.CurrentAccessToken.TokenString.ToString());
+        form.AddField("user", Pomelo.Facebook.Instance.Me.Id);
+        form.AddField("access_token", Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
         form.AddField("version", Build.BundleVersion);
         form.AddField("platform", Application.platform.ToString());
         form.AddField("device", SystemInfo.deviceModel);
@@ -153,8 +153,7 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
         MemoryStream hashMS = new MemoryStream(input);
         // Lowercase hex with two characters per byte: a 20-byte SHA-1 digest gives 40 characters,
         // and a byte of 10 becomes "0a".
-        string hash = hmac.ComputeHash(hashMS).Aggregate(string.Empty, (s, e) => s + string.Format("{0:x2}", e), s => s);
-        return hash;
+        return hmac.ComputeHash(hashMS).Aggregate(string.Empty, (s, e) => s + string.Format("{0:x2}", e), s => s);
     }
 
     /// <summary>
@@ -247,7 +246,7 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
                 pos.PushId = (string)dict["push_id"];
                 // The name comes from the local Facebook friend list and is empty for ids that are
                 // not on it.
-                pos.Name = SingletonMonoBehaviour<Pomelo.Facebook>.Instance.GetFriendName(pos.Id);
+                pos.Name = Pomelo.Facebook.Instance.GetFriendName(pos.Id);
                 friends.Add(pos);
             }
 
@@ -280,10 +279,10 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
 
         Save(new PlayerPosition
         {
-            Id = SingletonMonoBehaviour<Pomelo.Facebook>.Instance.Me.Id,
+            Id = Pomelo.Facebook.Instance.Me.Id,
             Position = SaveGame.Instance.MaxLanderPlatform,
             Character = SaveGame.Instance.CurrentCharacter,
-			PushId = SingletonMonoBehaviour<Game>.Instance.OneSignalId
+			PushId = Game.Instance.OneSignalId
         });
     }
 
@@ -298,11 +297,11 @@ public class PositionServer : SingletonMonoBehaviour<PositionServer>
         if ((DateTime.Now - lastUpdateFriends) < updateFriendPeriod) return;
 
         // Got any friend?
-        if (SingletonMonoBehaviour<Pomelo.Facebook>.Instance.FriendsIds.Count() == 0) return;
+        if (Pomelo.Facebook.Instance.FriendsIds.Count() == 0) return;
 
         // Update!
         lastUpdateFriends = DateTime.Now;
-        Friends(SingletonMonoBehaviour<Pomelo.Facebook>.Instance.FriendsIds, OnFriends);
+        Friends(Pomelo.Facebook.Instance.FriendsIds, OnFriends);
     }
     
     /// <summary>

@@ -176,10 +176,10 @@ namespace Pomelo
 			// Register with the server
 			if (Me != null && !string.IsNullOrEmpty(Me.Id))
 			{
-				SingletonMonoBehaviour<PositionServer>.Instance.Register(delegate() 
+				PositionServer.Instance.Register(delegate() 
 				{
-					SingletonMonoBehaviour<PositionServer>.Instance.SendPosition();
-					SingletonMonoBehaviour<PositionServer>.Instance.UpdateFriends();				
+					PositionServer.Instance.SendPosition();
+					PositionServer.Instance.UpdateFriends();				
 				});
 			}
 		}
@@ -273,9 +273,9 @@ namespace Pomelo
 			Me = null;
 			Friends = new List<User>();
 			
-			if (SingletonMonoBehaviour<PositionServer>.HasInstance ())
+			if (PositionServer.HasInstance ())
 			{
-				SingletonMonoBehaviour<PositionServer>.Instance.UnRegister ();
+				PositionServer.Instance.UnRegister ();
 			}
 		}
 
