@@ -294,9 +294,9 @@ public class MenuPlatform : GuiView
 			return;
 		}
 
-		// Shows only on a platform, with the arrival button inactive, from platform 10 or once
-		// supply boxes exist.
-		bool ok = Game.Instance.OnPlatform && OnlyVisibleViews(ConcurrentViews) && !Gui.Views.ArrivalHUD.Button.gameObject.activeInHierarchy && (SaveGame.Instance.LanderPlatform >= 10 || SaveGame.Instance.SupplyBoxCount > 0);
+		// Shows only on a platform, with the arrival button inactive, from SupplyBoxStartPlatform or
+		// once supply boxes exist.
+		bool ok = Game.Instance.OnPlatform && OnlyVisibleViews(ConcurrentViews) && !Gui.Views.ArrivalHUD.Button.gameObject.activeInHierarchy && (SaveGame.Instance.LanderPlatform >= GameVars.SupplyBoxStartPlatform || SaveGame.Instance.SupplyBoxCount > 0);
 
 		if(ok && !Visible)
 		{
@@ -313,7 +313,7 @@ public class MenuPlatform : GuiView
 			TimeSpan timeLeft = SaveGame.Instance.LaunchArrivalTime - DateTime.Now;
 			// Truncates to whole seconds, so the text changes at most once a second. 83.7 s shows
 			// 00:01:23.
-			timeLeft = new TimeSpan((long)Mathf.FloorToInt((float)timeLeft.TotalSeconds) * 10000000L);
+			timeLeft = new TimeSpan(Mathf.FloorToInt((float)timeLeft.TotalSeconds) * TimeSpan.TicksPerSecond);
 			if(timeLeft < TimeSpan.Zero)
 			{
 				timeLeft = TimeSpan.Zero;
